@@ -1,0 +1,6 @@
+namespace App.GsClient
+{
+    sealed class FileManagerService : GSClient.IFileManagerService
+    {
+    }
+}

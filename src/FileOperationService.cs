@@ -1,0 +1,6 @@
+namespace App.GsClient
+{
+    sealed class FileOperationService : GSClient.IFileOperationService
+    {
+    }
+}

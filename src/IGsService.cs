@@ -1,0 +1,6 @@
+namespace GSClient
+{
+    public interface IGsService
+    {
+    }
+}

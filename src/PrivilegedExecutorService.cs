@@ -1,0 +1,6 @@
+namespace App.GsClient
+{
+    sealed class PrivilegedExecutorService : GSClient.IPriviligedExecutorService
+    {
+    }
+}
