@@ -73,10 +73,10 @@ namespace App.GsClient
             {
                 foreach (ScriptProcess process in processes.Values)
                 {
-                    bool running, pending;
-                    process.GetStatus(out running, out pending);
-                    // Pending processes count as active, as well as running ones.
-                    if (pending || running)
+                    bool hasData, exited;
+                    process.GetStatus(out hasData, out exited);
+                    // Processes with output still buffered count as active, as well as running ones.
+                    if (hasData || !exited)
                         ids.Add(process.ProcessId);
                 }
             }
