@@ -43,7 +43,10 @@ namespace App.GsClient
             if (quitter != null)
             {
                 if (quitter.HasExited)
+                {
+                    quitter.Dispose();
                     quitter = null;
+                }
             }
             if (quitter != null)
                 return false;
@@ -56,7 +59,14 @@ namespace App.GsClient
                 foreach (Process proc in procs)
                 {
                     Console.WriteLine("Killing");
-                    proc.Kill();
+                    try
+                    {
+                        proc.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("Exception killing: " + ex.Message);
+                    }
                 }
             }
             else
@@ -83,11 +93,11 @@ namespace App.GsClient
         {
             Logger.Log("In quitter_Exited");
             Console.WriteLine("In quitter_Exited");
-            if (quitter != null)
-                Console.WriteLine("quitter: {0}, exit code {1}", quitter.ExitTime, quitter.ExitCode);
             // process exited - restart it unless we're told not to
             lock (quitterLocker)
             {
+                if (quitter == sender)
+                    Console.WriteLine("quitter: {0}, exit code {1}", quitter.ExitTime, quitter.ExitCode);
                 bool selfRestart = Check(); // try to start another process if we haven't exited
             }
         }
@@ -113,6 +123,7 @@ namespace App.GsClient
                 return false;
             if (quitter.HasExited)
             {
+                quitter.Dispose();
                 quitter = null;
                 return true;
             }
@@ -124,6 +135,7 @@ namespace App.GsClient
                 Console.WriteLine("Had to kill it.");
                 quitter.Kill();
             }
+            quitter.Dispose();
             quitter = null;
             return true;
         }

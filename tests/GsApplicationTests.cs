@@ -51,6 +51,35 @@ namespace App.GsClient.Tests
             }
         }
 
+        [Fact]
+        public void TheProgramStartsTheHelperWhenItMayNotKillTheQuitProcess()
+        {
+            // A copy of the program runs as nobody, so it may not kill the 4726 process of root.
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.Delete(Path.Combine(folder, "GsClient.log")); // root's log, which nobody may write
+            File.SetUnixFileMode(folder, (UnixFileMode)0x1FF); // rwx for all, so nobody can write the log
+            using Process quit = StartLoop(folder, "4726");
+            ProcessStartInfo start = new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + Path.Combine(folder, "GsClient"));
+            start.RedirectStandardInput = true;
+            using Process program = Process.Start(start);
+            try
+            {
+                Assert.True(Until(() => HelperRuns(program.Id)));
+                Assert.False(quit.HasExited);
+                program.StandardInput.WriteLine();
+                Assert.True(program.WaitForExit(15000));
+            }
+            finally
+            {
+                quit.Kill();
+                if (!program.HasExited)
+                    program.Kill();
+                Directory.Delete(folder, true);
+            }
+        }
+
         // Starts a script of this name that runs until it is killed.
         internal static Process StartLoop(string folder, string name)
         {
