@@ -30,7 +30,7 @@ namespace App.GsClient
         }
 
         // Stop running the task
-        public bool StopWithTimeout(int millsecondsTimeout)
+        public bool StopWithTimeout(int millisecondsTimeout)
         {
             Logger.Log("Entering Processor.Stop");            
             try
@@ -42,7 +42,7 @@ namespace App.GsClient
                 this.cancellationTokenSource.Cancel();
                 // The loop sees cancellation only between 5-second sleeps. A timeout shorter than
                 // that can return false even though the task ends soon after.
-                return this.task.Wait(millsecondsTimeout); // wait for the task to exit
+                return this.task.Wait(millisecondsTimeout); // wait for the task to exit
             }
             catch (Exception ex)
             {
@@ -60,20 +60,20 @@ namespace App.GsClient
             while (!cancellationTokenSource.IsCancellationRequested)
             {
                 // Monitor the DB servers
-                bool databasesOn = true;
+                bool databasesOff = true;
                 // One running server is enough to shut the helper down. With an empty servers
                 // array, the helper is always kept alive.
                 foreach(string server in this.servers)
                 {
                     if (Process.GetProcessesByName(server).Length > 0)
                     {
-                        databasesOn = false;
+                        databasesOff = false;
                         break;
                     }
                 }
 
                 // start or stop the quitter as needed
-                if (databasesOn)
+                if (databasesOff)
                 {
                     // Runs on every pass. Returns false while the tracked helper is still running.
                     bool qstarted = this.quitter.Activate();
