@@ -39,7 +39,7 @@ namespace App.GsClient
             lock (processesLocker)
             {
                 // An unknown id is ignored.
-                bool removed = processes.Remove(process.ProcessId);
+                processes.Remove(process.ProcessId);
             }
         }
 

@@ -74,19 +74,13 @@ namespace App.GsClient
                 Console.WriteLine("No button quitter found");
             }
             int pid = Process.GetCurrentProcess().Id;
-           
-            {
-                string exe;
-               
-                exe = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(NativeHelpers.GetFullProcessPath(pid)), StringResources.GetString(5008));
-                
-                quitter = Process.Start(exe, string.Concat(" ", pid)); // pass the parent process id to the quitter
-                // Without this, Exited never fires and the helper would not be restarted.
-                quitter.EnableRaisingEvents = true;
-                quitter.Exited += quitter_Exited;
-                Logger.Log("after Start quitter " + (!quitter.HasExited));
-                return !quitter.HasExited;
-            }
+            string exe = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(NativeHelpers.GetFullProcessPath(pid)), StringResources.GetString(5008));
+            quitter = Process.Start(exe, string.Concat(" ", pid)); // pass the parent process id to the quitter
+            // Without this, Exited never fires and the helper would not be restarted.
+            quitter.EnableRaisingEvents = true;
+            quitter.Exited += quitter_Exited;
+            Logger.Log("after Start quitter " + (!quitter.HasExited));
+            return !quitter.HasExited;
         }
 
         private void quitter_Exited(object sender, EventArgs e)
@@ -98,7 +92,7 @@ namespace App.GsClient
             {
                 if (quitter == sender)
                     Console.WriteLine("quitter: {0}, exit code {1}", quitter.ExitTime, quitter.ExitCode);
-                bool selfRestart = Check(); // try to start another process if we haven't exited
+                Check(); // try to start another process if we haven't exited
             }
         }
 

@@ -11,7 +11,7 @@ namespace App.GsClient
     /// </summary>
     public class ProcessMonitor 
     {
-        private System.Threading.Tasks.Task task; // The task.
+        private Task task; // The task.
         private readonly string[] servers; // The database servers to monitor
         private readonly ProcessController quitter = new ProcessController(); // manages keeping a quitter process running.
         private readonly CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
@@ -26,7 +26,7 @@ namespace App.GsClient
         public void Start()
         {
             Logger.Log("Entering Processor.Start");
-            this.task = System.Threading.Tasks.Task.Factory.StartNew(ExecuteDb);
+            this.task = Task.Factory.StartNew(ExecuteDb);
         }
 
         // Stop running the task
@@ -76,11 +76,11 @@ namespace App.GsClient
                 if (databasesOff)
                 {
                     // Runs on every pass. Returns false while the tracked helper is still running.
-                    bool qstarted = this.quitter.Activate();
+                    this.quitter.Activate();
                 }
                 else
                 {
-                    bool qstopped = this.quitter.Deactivate();
+                    this.quitter.Deactivate();
                 }
                 
                 Thread.Sleep(5000); // check every 5 seconds

@@ -33,7 +33,7 @@ namespace App.GsClient
             }
             // The returned task is not awaited. Reading runs in the background until end of
             // stream, cancellation or disposal.
-            Task<long> reader = ReadOutputAsync();
+            _ = ReadOutputAsync();
         }
         public DateTime ProcessStartedTime { get; private set; }
         ~ScriptProcess()
