@@ -24,7 +24,7 @@ namespace App.GsClient
         /// Thread-unsafe addition of new data.
         /// </summary>
         /// <param name="data">Data to add to queue.</param>
-        /// <param name="count">The number of add <see cref="T:char"/> to use.</param>
+        /// <param name="count">The number of <see cref="char"/>s of data to add.</param>
         public void Write(char[] data, int count)
         {
             int remaining = capacity - builder.Length;
@@ -55,7 +55,7 @@ namespace App.GsClient
         /// <see cref="HasData"/>
         /// should be checked before calling this.
         /// </remarks>
-        /// <exception cref="T:System.InvalidOperationException">
+        /// <exception cref="InvalidOperationException">
         /// Thrown if the queue is empty.
         /// </exception>
         public string DequeueLine()
